@@ -26,6 +26,7 @@ namespace Beltaro.Erp.Email.Tests
             Assert.Equal("Pedido 42", message.Subject);
             Assert.Contains("<p>Seu pedido foi enviado.</p>", message.Data);
             Assert.Contains(Convert.ToBase64String(File.ReadAllBytes(attachment)), message.Data);
+            File.Open(attachment, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
             File.Delete(attachment);
         }
 

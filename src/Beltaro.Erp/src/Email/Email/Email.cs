@@ -84,6 +84,7 @@ namespace Beltaro.Erp.Email
             }
             finally
             {
+                mailMessage.Dispose();
                 mailMessage = null;
             }
         }
